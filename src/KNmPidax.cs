@@ -333,6 +333,8 @@ namespace KNmPidaxBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            // Ends the previous channel and its server session before it is replaced.
+            Dispose();
 
             // The contract requires a session, so a new channel starts a new session on the server
             // and a login is needed before other calls.

@@ -1,7 +1,9 @@
 using KNmPidaxBD;
 using KNmPidaxWCF;
 using System;
+using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
@@ -135,6 +137,10 @@ namespace KNmPidaxBD.Tests
         public void ReconnectsAndLogsInAgain()
         {
             Login();
+            pidax.Set_Appserver("localhost", port.ToString());
+            Login();
+            Assert.Equal(1, IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
+                .Count(c => c.RemoteEndPoint.Port == port && c.State == TcpState.Established));
             host.Close();
             host = AppServer.Open(port);
 
