@@ -12,7 +12,7 @@ namespace KNmPidaxBD
     [ComVisible(true)]
     public interface IKNmPidax
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin([In] object p_data_in, out object p_data_out, out string p_txtError);
         int Generic([In] object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -296,8 +296,8 @@ namespace KNmPidaxBD
                 throw new COMException(e.GetType().FullName + e.Message);
             }
         }
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
         /// <summary>
         /// Appended to the exception type name for communication and timeout errors in place of the
         /// exception's own text.
@@ -320,7 +320,7 @@ namespace KNmPidaxBD
         private void InicializaServer()
         {
 
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // ProgramLogin answers 0 rather than throwing on a communication or timeout failure,
             // so only a result of 1 stops the reconnect here.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -329,16 +329,16 @@ namespace KNmPidaxBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // Ends the previous channel and its server session before it is replaced.
             Dispose();
 
             // The contract requires a session, so a new channel starts a new session on the server
             // and a login is needed before other calls.
-            com = new ServiceWrapper<KNmPidaxBD.ServiceReference.IKNmPidaxWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KNmPidaxBD.ServiceReference.IKNmPidaxWCF>(host, port).Channel;
 
           
         }

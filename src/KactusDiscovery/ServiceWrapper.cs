@@ -9,10 +9,10 @@ namespace KactusDiscovery
     {
         public T Channel { get; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                "net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1));
+                "net.tcp://" + host + ":" + port + "/" + typeof(T).Name.Substring(1));
             Channel = factory.CreateChannel();
         }
     }
