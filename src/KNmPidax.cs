@@ -61,7 +61,7 @@ namespace KNmPidaxBD
             {
                 throw new COMException(e.Message);
             }
-            catch (System.ServiceModel.CommunicationException ce)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 retVal = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -70,7 +70,7 @@ namespace KNmPidaxBD
                 else
                 { return retVal; }
             }
-            catch (System.TimeoutException te)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 retVal = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -130,7 +130,7 @@ namespace KNmPidaxBD
             {
                  throw new COMException(e.Message);
             }
-            catch (System.ServiceModel.CommunicationException ce)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 object retVal;
@@ -138,7 +138,7 @@ namespace KNmPidaxBD
                 Params = "";
                 return retVal;
             }
-            catch (System.TimeoutException te)
+            catch (System.TimeoutException)
             {
                 InicializaServer();
                 object retVal;
@@ -179,7 +179,7 @@ namespace KNmPidaxBD
             {
                  throw new COMException(e.Message);
             }
-            catch (System.ServiceModel.CommunicationException ce)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, data);
@@ -207,7 +207,7 @@ namespace KNmPidaxBD
             {
                  throw new COMException(e.Message);
             }
-            catch (System.ServiceModel.CommunicationException ce)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -232,7 +232,7 @@ namespace KNmPidaxBD
             {
                 throw new COMException(e.Message);
             }
-            catch (System.ServiceModel.CommunicationException ce)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -257,7 +257,7 @@ namespace KNmPidaxBD
             {
                 throw new COMException(e.Message);
             }
-            catch (System.ServiceModel.CommunicationException ce)
+            catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -594,7 +594,7 @@ namespace KNmPidaxBD
             {
                  throw new COMException(e.Message);
             }
-            catch (System.ServiceModel.CommunicationException ce)
+            catch (System.ServiceModel.CommunicationException)
             {
 
                  InicializaServer();
@@ -604,7 +604,7 @@ namespace KNmPidaxBD
                 pDataOUT = dataOut;
                 return retVal;
             }
-            catch (System.TimeoutException ce)
+            catch (System.TimeoutException)
             {
                
                  InicializaServer();
