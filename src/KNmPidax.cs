@@ -119,8 +119,7 @@ namespace KNmPidaxBD
             }
             try
             {
-                object retVal;
-                retVal = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
+                object retVal = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
                 // The caller always gets "" back in Params after a successful call, never the
                 // array the service returned through ref.
                 Params = "";
@@ -133,16 +132,14 @@ namespace KNmPidaxBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object retVal;
-                retVal = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
+                object retVal = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
                 Params = "";
                 return retVal;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                object retVal;
-                retVal = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
+                object retVal = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
                 Params = "";
                 return retVal;
             }
@@ -448,8 +445,7 @@ namespace KNmPidaxBD
         {
             try
             {
-                DateTime FechaSis2 = com.BuscarFechaServidor();
-                return FechaSis2;
+                return com.BuscarFechaServidor();
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -531,8 +527,7 @@ namespace KNmPidaxBD
             try
             {
                 object[] val = (Object[])pDataIN;
-                int retVal= com.GenerarRMT(val);
-                return retVal;
+                return com.GenerarRMT(val);
             }
             catch (System.ServiceModel.FaultException e)
             {
