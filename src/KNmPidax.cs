@@ -107,7 +107,7 @@ namespace KNmPidaxBD
 
             object[] param;
 
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 param = (object[])Params;
             }
