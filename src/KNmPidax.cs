@@ -183,7 +183,7 @@ namespace KNmPidaxBD
             }
             catch (System.TimeoutException te)
             {
-                 throw new COMException(te.GetType().FullName + Message);
+                 throw new COMException(te.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -211,7 +211,7 @@ namespace KNmPidaxBD
             }
             catch (System.TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + Message);
+                throw new COMException(te.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -236,7 +236,7 @@ namespace KNmPidaxBD
             }
             catch (System.TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + Message);
+                throw new COMException(te.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -261,7 +261,7 @@ namespace KNmPidaxBD
             }
             catch (System.TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + Message);
+                throw new COMException(te.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -286,7 +286,7 @@ namespace KNmPidaxBD
             }
             catch (System.TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + Message);
+                throw new COMException(te.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -299,7 +299,7 @@ namespace KNmPidaxBD
         /// Appended to the exception type name for communication and timeout errors in place of the
         /// exception's own text.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         object g_data_in;
         object g_data_out;
         string g_Txterror;
@@ -428,11 +428,11 @@ namespace KNmPidaxBD
             }
             catch (System.ServiceModel.CommunicationException ce)
             {
-                 throw new COMException(ce.GetType().FullName + Message);
+                 throw new COMException(ce.GetType().FullName + InactivityMessage);
             }
             catch (System.TimeoutException te)
             {
-                 throw new COMException(te.GetType().FullName + Message);
+                 throw new COMException(te.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -453,11 +453,11 @@ namespace KNmPidaxBD
             }
             catch (System.ServiceModel.CommunicationException ce)
             {
-                 throw new COMException(ce.GetType().FullName + "  " + Message);
+                 throw new COMException(ce.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException te)
             {
-                 throw new COMException(te.GetType().FullName + "  " + Message);
+                 throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -479,11 +479,11 @@ namespace KNmPidaxBD
             }
             catch (System.ServiceModel.CommunicationException ce)
             {
-                 throw new COMException(ce.GetType().FullName + "  " + Message);
+                 throw new COMException(ce.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException te)
             {
-                 throw new COMException(te.GetType().FullName + "  " + Message);
+                 throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -510,11 +510,11 @@ namespace KNmPidaxBD
             }
             catch (System.ServiceModel.CommunicationException ce)
             {
-                 throw new COMException(ce.GetType().FullName + "  " + Message);
+                 throw new COMException(ce.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException te)
             {
-                 throw new COMException(te.GetType().FullName + "  " + Message);
+                 throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -535,11 +535,11 @@ namespace KNmPidaxBD
             }
             catch (System.ServiceModel.CommunicationException ce)
             {
-                 throw new COMException(ce.GetType().FullName + "  " + Message);
+                 throw new COMException(ce.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException te)
             {
-                 throw new COMException(te.GetType().FullName + "  " + Message);
+                 throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -560,11 +560,11 @@ namespace KNmPidaxBD
             }
             catch (System.ServiceModel.CommunicationException ce)
             {
-                 throw new COMException(ce.GetType().FullName + "  " + Message);
+                 throw new COMException(ce.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException te)
             {
-                 throw new COMException(te.GetType().FullName + "  " + Message);
+                 throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
